@@ -47,13 +47,6 @@ namespace Subassembly
                 if (File.GetLastWriteTime(localProxyDllPath) < File.GetLastWriteTime(C3DProxyDllTemplatePath))
                     recompile = true;
             }
-            else
-            {
-                // With an existing proxy but no template there is nothing to rebuild from, so the
-                // static constructor stops here and InitializeMethods is never called; every
-                // wrapper call then fails because the method fields stay null.
-                return;
-            }
 
             if (recompile)
             {
