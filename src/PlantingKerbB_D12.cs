@@ -76,8 +76,8 @@ namespace Subassembly
         {
             try
             {
-                // Any load, lookup or construction error is swallowed, leaving the later fields
-                // null and the wrappers throwing on use.
+                // Any load, lookup or construction error surfaces as an exception out of the
+                // static constructor, with the cause kept as the inner exception.
                 Assembly assem = Assembly.LoadFrom(dllFile);
                 // The second argument makes GetType throw rather than return null when the class
                 // is absent from the proxy.
@@ -88,8 +88,9 @@ namespace Subassembly
                 _GetOutputParametersMethod = type.GetMethod("GetOutputParameters");
                 _subassemblyProxy = Activator.CreateInstance(type);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new ApplicationException("Failed to load the proxy assembly!", ex);
             }
         }
 
