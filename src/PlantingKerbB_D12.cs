@@ -102,9 +102,7 @@ namespace Subassembly
 
             using (CSharpCodeProvider compiler = new CSharpCodeProvider())
             {
-#pragma warning disable 618
                 var cr = compiler.CompileAssemblyFromSource(compileParams, new string[] { sourceCodes });
-#pragma warning restore 618
 
                 if (cr.Errors.HasErrors)
                 {
